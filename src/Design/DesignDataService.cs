@@ -1,0 +1,16 @@
+using AltTAPI_Test_Tool.Model;
+using System;
+
+namespace AltTAPI_Test_Tool.Design
+{
+    public class DesignDataService : IDataService
+    {
+        public void GetData(Action<DataItem, Exception> callback)
+        {
+            // Use this to create design time data
+
+            var item = new DataItem("Welcome to MVVM Light [design]");
+            callback(item, null);
+        }
+    }
+}
