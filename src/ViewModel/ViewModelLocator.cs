@@ -2,7 +2,7 @@ using AltTAPI_Test_Tool.Design;
 using AltTAPI_Test_Tool.Model;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Ioc;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace AltTAPI_Test_Tool.ViewModel
 {
