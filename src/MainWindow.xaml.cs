@@ -13,8 +13,7 @@ namespace AltTAPI_Test_Tool
         }
 
         /// <summary>
-        /// Closes the line before shutting the manager down. Nothing happens if no line was ever
-        /// monitored, so the manager is not shut down then.
+        /// Closes the line, if one was monitored, before shutting the manager down.
         /// </summary>
         private void OnClosing(object sender, CancelEventArgs e)
         {
@@ -24,6 +23,9 @@ namespace AltTAPI_Test_Tool
                 if (viewModel != null && viewModel.MyTapiLineProperty != null)
                 {
                     viewModel.MyTapiLineProperty.Close();
+                }
+                if (viewModel != null && viewModel.MyTapiManagerProperty != null)
+                {
                     viewModel.MyTapiManagerProperty.Shutdown();
                 }
             }

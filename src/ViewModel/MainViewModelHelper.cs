@@ -152,8 +152,10 @@ namespace AltTAPI_Test_Tool.ViewModel
                 TapiMessages += "transferred" + Environment.NewLine;
                 CanTransfer = false;
             }
-            catch (Exception)
-            {                
+            catch (Exception e)
+            {
+                TapiMessages += "transfer failed: " + e.Message + Environment.NewLine;
+                CanTransfer = false;
             }
         }
 
@@ -243,14 +245,14 @@ namespace AltTAPI_Test_Tool.ViewModel
         }
 
         /// <summary>
-        /// Raised by the library, possibly off the UI thread; CanDial and CanDrop are marshalled
-        /// through the dispatcher, and the other flags are set directly.
+        /// Raised by the library, possibly off the UI thread; the log, CanDial and CanDrop are
+        /// marshalled through the dispatcher, and the other flags are set directly.
         /// </summary>
         void line_CallStateChanged(object sender, CallStateEventArgs e)
         {
             try
             {
-                TapiMessages += e.Call.CallerId + " -> " + e.Call.CalledId + " /// " + e.Call.Id + " //// " + e.OldCallState + " -> " + e.CallState + Environment.NewLine;
+                GalaSoft.MvvmLight.Threading.DispatcherHelper.UIDispatcher.Invoke(new Action(() => TapiMessages += e.Call.CallerId + " -> " + e.Call.CalledId + " /// " + e.Call.Id + " //// " + e.OldCallState + " -> " + e.CallState + Environment.NewLine));
 
                 // Dialing is allowed only when the call has ended or is idle; any other state
                 // blocks a new call.
@@ -275,13 +277,13 @@ namespace AltTAPI_Test_Tool.ViewModel
                 var candrop = e.Call.Features.CanDrop;
                 GalaSoft.MvvmLight.Threading.DispatcherHelper.UIDispatcher.Invoke(new Action(()=>CanDrop = candrop));                                 
                 CanTransfer = e.Call.Features.CanBlindTransfer;
-                TapiMessages += CanAnswer + " // " + CanAccept + " // " + CanTransfer + " // " + CanDrop + Environment.NewLine;
+                GalaSoft.MvvmLight.Threading.DispatcherHelper.UIDispatcher.Invoke(new Action(() => TapiMessages += CanAnswer + " // " + CanAccept + " // " + CanTransfer + " // " + CanDrop + Environment.NewLine));
 
 
             }
             catch (Exception ex)
             {
-                TapiMessages += "callStateChanged failed: " + ex.Message + " at: " + ex.StackTrace + Environment.NewLine;
+                GalaSoft.MvvmLight.Threading.DispatcherHelper.UIDispatcher.Invoke(new Action(() => TapiMessages += "callStateChanged failed: " + ex.Message + " at: " + ex.StackTrace + Environment.NewLine));
             }
         }
     }
